@@ -1,0 +1,40 @@
+using UnityEngine;
+
+public class explosionScript : MonoBehaviour {
+	public int pID;
+	public Light pLight;
+	private float pTimer = 1;
+	
+	// Use this for initialization
+	void Start () {
+		pLight.enabled = true;
+	}
+	
+	// Update is called once per frame
+	void Update () {
+		if(goodyScript.IsCloser(transform.position,15)) {
+			Vector3 gDir = goodyScript.gGoody.pos - transform.position;
+			float gPower = 15.0f - gDir.magnitude;
+			gDir.Normalize();
+			gDir *= 2;
+			Vector3 gRecoil = gDir + new Vector3(Random.Range(-2.0f,2.0f),Random.Range(-0.0f,2.0f),Random.Range(-2.0f,2.0f));
+
+			// The cast binds before the multiply: at 9 units away power is 6, giving 12 damage.
+			goodyScript.gGoody.Hurt((int)gPower * 2,pID);
+			goodyScript.gGoody.BangRecoil(gRecoil);
+		}
+		
+		// Runs every frame the explosion lives, so damage repeats until it is destroyed.
+		baddyScript.BoomBaddies(transform.position,15,pID);
+		
+		pTimer -= Time.deltaTime;
+		if(pTimer <= 0)
+			Die();
+		else if(pTimer <= 0.8f)
+			pLight.enabled = false;
+	}
+	
+	void Die() {
+		Destroy(gameObject);
+	}
+}
