@@ -227,7 +227,7 @@ public class goodyScript : MonoBehaviour
 			new Vector3( 11.2f , 1126.3f , 0f),
 			new Vector3( 6.1f , 1149.0f , 0f)
 		};
-		int rnd = Random.Range( 0 , turns.Length - 1 );
+		int rnd = Random.Range( 0 , turns.Length );
 		transform.position = loooooks[ rnd ] + new Vector3( 0 , 2 , 0 );
 		pos = transform.position;
 		rot = turns[ rnd ];
@@ -461,7 +461,7 @@ public class goodyScript : MonoBehaviour
 		else
 		{
 			LiveToFight( nFrame );
-			CheatFinder( nFrame);
+			if( !pDead ) CheatFinder( nFrame);
 		}
 		
 		baddyScript.LookAtName();

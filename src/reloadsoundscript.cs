@@ -24,13 +24,12 @@ public class reloadsoundscript : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-		// Indices 3 and 4 reuse the AK47 sound; pRG6Sound and pRPGSound are not read.
 		AudioClip[] pNoiseList = new AudioClip[6];
 		pNoiseList[0] = pPistolSound;
 		pNoiseList[1] = pSpas12Sound;
 		pNoiseList[2] = pAK47Sound;
-		pNoiseList[3] = pAK47Sound;
-		pNoiseList[4] = pAK47Sound;
+		pNoiseList[3] = pRG6Sound;
+		pNoiseList[4] = pRPGSound;
 		pNoiseList[5] = pDragunovSound;	
 
 		AudioSource pAudio = GetComponent("AudioSource") as AudioSource;
