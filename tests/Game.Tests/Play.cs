@@ -22,7 +22,7 @@ public class Play : IDisposable {
 
 	static Play() { WebServer.Start(WebPort, Scores); }
 
-	static int FreePort() {
+	public static int FreePort() {
 		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
 		l.Start();
 		int port = ((IPEndPoint)l.LocalEndpoint).Port;
