@@ -48,6 +48,7 @@ public static class World {
 		rc.size = Vector3.one * 0.5f;
 		rc.isTrigger = true;
 		GameObject pickUp = Blank("pickup");
+		pickUp.AddComponent<MeshFilter>();
 		Art(pickUp.AddComponent<pickUpScript>());
 
 		GameObject goody = new GameObject("goody");

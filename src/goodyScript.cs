@@ -867,7 +867,7 @@ public class goodyScript : MonoBehaviour
 			Feedback("Lite: Buy full version to unlock all weapons!");
 			nchoice = 2;
 		}
-		if( pLoaded[ nchoice ] > 0 || pChambers[ nchoice ] > 0 )
+		if( pLoaded[ nchoice ] > 0 || pFulls[ nchoice ] > 0 )
 		{
 			pWeapon = nchoice;
 			SortWeapons();

@@ -86,7 +86,8 @@ namespace UnityEngine {
 			return hit;
 		}
 
-		// Moves every rigidbody under gravity, bouncing it off solid colliders, then sends OnTriggerEnter for new overlaps.
+		// Moves every rigidbody under gravity, bouncing it off solid colliders, then sends OnTriggerEnter for new overlaps of a
+		// trigger with a solid collider.
 		internal static void Step(float dt) {
 			foreach (Rigidbody r in Host.objects.Where(g => g.active).SelectMany(g => g.components).OfType<Rigidbody>().ToList()) {
 				r.velocity += new Vector3(0, -9.81f, 0) * dt;
@@ -113,7 +114,7 @@ namespace UnityEngine {
 			for (int i = 0; i < live.Count; i++) {
 				for (int j = i + 1; j < live.Count; j++) {
 					Collider a = live[i], b = live[j];
-					if (!a.isTrigger && !b.isTrigger || a.transform.root == b.transform.root || !Overlap(a.Min, a.Max, b)) continue;
+					if (a.isTrigger == b.isTrigger || a.transform.root == b.transform.root || !Overlap(a.Min, a.Max, b)) continue;
 					pairs.Add((a, b));
 					if (touching.Contains((a, b))) continue;
 					Host.SendToObject(a.gameObject, "OnTriggerEnter", b);

@@ -44,16 +44,17 @@ public class Play : IDisposable {
 		Frames(3);
 	}
 
-	public void Frames(int n, float dt = 1 / 30f) {
-		for (int i = 0; i < n; i++) Host.Frame(dt);
+	// Frames of a thirtieth of a second, in real time, as the server's clock is checked against the game's.
+	public void Frames(int n) {
+		for (int i = 0; i < n; i++) {
+			Host.Frame(1 / 30f);
+			foreach (Other o in Others) o.Peer.Service();
+			Thread.Sleep(33);
+		}
 	}
 
 	public void Until(Func<bool> done, string what) {
-		for (int i = 0; i < 2000 && !done(); i++) {
-			Host.Frame(1 / 30f);
-			foreach (Other o in Others) o.Peer.Service();
-			Thread.Sleep(2);
-		}
+		for (int i = 0; i < 300 && !done(); i++) Frames(1);
 		Assert.True(done(), what + "\n" + Out);
 	}
 
