@@ -340,4 +340,76 @@ public class GameTests {
 			Assert.True(g == null);
 		}
 	}
+
+	static void Touch(Play p, float x, float y, float dx, int frames) {
+		for (int i = 0; i < frames; i++) {
+			Host.Touches.Add(new Touch { position = new Vector2(x, y), deltaPosition = new Vector2(dx, 0) });
+			p.Frames(1);
+		}
+	}
+
+	[Fact]
+	public void AndroidTouchesMoveLookFireJumpAndZoom() {
+		using (Play p = new Play(android: true)) {
+			goodyScript g = Stand(p, p.Join());
+			Touch(p, 140, 230, 0, 15);
+			Assert.True(g.transform.position.z > Spot.z + 1);
+			Touch(p, 400, 300, 10, 1);
+			Assert.Equal(10, g.rot.y, 2);
+			Touch(p, 760, 270, 0, 1);
+			Assert.True((bool)Play.Field(g, "pAimTog"));
+			int shots = Ammo(g, "pFulls")[2];
+			for (int i = 0; i < 60 && Ammo(g, "pFulls")[2] == shots; i++) Touch(p, 710, 90, 0, 1);
+			Assert.True(Ammo(g, "pFulls")[2] < shots);
+			Touch(p, 140, 140, 0, 4);
+			Assert.True(g.transform.position.y > 2);
+			int particles = Play.All<ParticleScript>().Length;
+			GameObject e = (GameObject)Object.Instantiate(Resources.Load("explosion"), Spot + new Vector3(50, 0, 0), Quaternion.identity);
+			p.Frames(2);
+			Assert.Equal(particles + 5, Play.All<ParticleScript>().Length);
+			Assert.Null(e.GetComponent<Light>());
+		}
+	}
+
+	[Fact]
+	public void TheOlderExplosionHurtsByDistanceAndPutsOutItsLight() {
+		using (Play p = new Play()) {
+			Other o = p.Other();
+			goodyScript g = Stand(p, p.Join());
+			p.Baddy(o, Spot + new Vector3(0, 0, 10));
+			GameObject e = new GameObject("boom");
+			e.transform.position = Spot + new Vector3(9, 0, 0);
+			explosionScript x = e.AddComponent<explosionScript>();
+			x.pLight = e.AddComponent<Light>();
+			x.pID = g.pID;
+			p.Frames(1);
+			Assert.True(p.Shows("HEALTH: 88"));
+			Assert.Equal(1, (int)Play.Field(typeof(goodyScript), "pScore"));
+			Assert.True(x.pLight.enabled);
+			p.Frames(6);
+			Assert.False(x.pLight.enabled);
+		}
+	}
+
+	[Fact]
+	public void EffectsFadeSlowDownAndGo() {
+		using (Play p = new Play()) {
+			GameObject corpse = (GameObject)Object.Instantiate(Resources.Load("corpse"), new Vector3(0, 50, 0), Quaternion.identity);
+			Rigidbody bone = (Rigidbody)corpse.GetComponentsInChildren(typeof(Rigidbody), true)[0];
+			bone.velocity = new Vector3(10, 0, 0);
+			Object.Instantiate(Resources.Load("explosion"), Vector3.zero, Quaternion.identity);
+			Object.Instantiate(Resources.Load("puff"), Vector3.zero, Quaternion.identity);
+			GameObject blood = (GameObject)Object.Instantiate(Resources.Load("decal"), Vector3.zero, Quaternion.identity);
+			blood.GetComponent<decalScript>().pWeapon = "blood";
+			pickUpScript.ResetPickUps();
+			pickUpScript.NewPickUp(Vector3.zero, 1);
+			p.Frames(2);
+			Assert.InRange(bone.velocity.x, 9, 9.99f);
+			Assert.Single(Play.All<TimedDestroyScript>());
+			foreach (Renderer r in Play.All<Renderer>().Where(r => r.GetComponent<pickUpScript>() == null && r.GetComponent<TimedDestroyScript>() == null)) Assert.True(r.sharedMaterial.GetColor("_Color").a < 1, r.name);
+			for (int i = 0; i < 1800; i++) Host.Frame(1 / 30f);
+			Assert.Empty(Play.All<Renderer>());
+			Assert.Single(Play.All<CorpseScript>());
+		}
+	}
 }
