@@ -68,7 +68,6 @@ namespace ExitGames.Client.Photon {
 			if (v is int) { w.Write('i'); w.Write((int)v); }
 			else if (v is string) { w.Write('s'); w.Write((string)v); }
 			else if (v is byte) { w.Write('b'); w.Write((byte)v); }
-			else if (v is bool) { w.Write('o'); w.Write((bool)v); }
 			else if (v is IDictionary) {
 				IDictionary d = (IDictionary)v;
 				w.Write('h');
@@ -86,7 +85,6 @@ namespace ExitGames.Client.Photon {
 			case 'i': return r.ReadInt32();
 			case 's': return r.ReadString();
 			case 'b': return r.ReadByte();
-			case 'o': return r.ReadBoolean();
 			case 'h':
 				Hashtable h = new Hashtable();
 				for (int n = r.ReadInt32(); n > 0; n--) {

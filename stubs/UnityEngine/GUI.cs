@@ -70,7 +70,6 @@ namespace UnityEngine {
 	public static class GUIUtility {
 		public static void RotateAroundPivot(float angle, Vector2 pivotPoint) {
 			GUI.matrix.angle += angle;
-			GUI.matrix.pivot = pivotPoint;
 		}
 	}
 }
