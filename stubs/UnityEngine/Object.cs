@@ -31,7 +31,7 @@ namespace UnityEngine {
 
 	public sealed class GameObject : Object {
 		internal List<Component> components = new List<Component>();
-		internal bool keep, asset;
+		internal bool keep;
 		public bool active = true;
 		public Transform transform;
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
