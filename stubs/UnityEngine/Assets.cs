@@ -124,7 +124,7 @@ namespace UnityEngine {
 		}
 	}
 
-	public enum WrapMode { Default, Once, Loop, ClampForever }
+	public enum WrapMode { Loop, ClampForever }
 	public enum AnimationBlendMode { Blend, Additive }
 
 	public class AnimationClip : Object { }
@@ -140,7 +140,6 @@ namespace UnityEngine {
 	public class Animation : Behaviour {
 		Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 		public WrapMode wrapMode;
-		public string playing;
 		public AnimationState this[string name] {
 			get {
 				AnimationState s;
@@ -148,8 +147,9 @@ namespace UnityEngine {
 			}
 		}
 		public void AddClip(AnimationClip clip, string newName) { states[newName] = new AnimationState { name = newName }; }
-		public void CrossFade(string animation) { playing = animation; }
-		public void Stop() { playing = null; }
+		// Nothing is animated: a state's settings are kept, and playing it shows nothing.
+		public void CrossFade(string animation) { }
+		public void Stop() { }
 		internal override void Copied() {
 			Dictionary<string, AnimationState> copy = new Dictionary<string, AnimationState>();
 			foreach (string n in states.Keys) copy[n] = new AnimationState { name = n };

@@ -44,16 +44,12 @@ public class GameTests {
 	public void KeysAndMouseMoveTurnJumpAndStayInTheWorld() {
 		using (Play p = new Play()) {
 			goodyScript g = Stand(p, p.Join());
-			Host.Keys.Add("w");
-			p.Frames(15);
-			Host.Keys.Remove("w");
+			p.Press("w", 15);
 			Assert.True(g.transform.position.z > Spot.z + 1);
 			Host.MouseX = 10;
 			p.Frames(1);
 			Assert.Equal(30, g.rot.y, 2);
-			Host.Keys.Add("space");
-			p.Frames(4);
-			Host.Keys.Remove("space");
+			p.Press("space", 4);
 			Assert.True(g.transform.position.y > 2);
 			g.transform.position = new Vector3(900, 1, 1450);
 			p.Frames(1);
@@ -88,17 +84,13 @@ public class GameTests {
 		using (Play p = new Play()) {
 			goodyScript g = Stand(p, p.Join());
 			gunScript gun = (gunScript)Play.Field(g, "pGunScript");
-			Host.Keys.Add("1");
-			p.Frames(2);
-			Host.Keys.Remove("1");
+			p.Press("1", 2);
 			Assert.Equal(0, g.pWeapon);
 			Assert.Equal("ppistolmesh", gun.GetComponent<MeshFilter>().mesh.name);
 			Assert.Equal("pPistolNoise", gun.GetComponent<AudioSource>().clip.name);
 			Assert.Contains("Sound pPistolSound from reloadsound", p.Out.ToString());
 			Ammo(g, "pFulls")[0] = 2;
-			Host.Keys.Add("r");
-			p.Frames(1);
-			Host.Keys.Remove("r");
+			p.Press("r", 1);
 			Assert.Equal(8, Ammo(g, "pFulls")[0]);
 			Assert.Equal(48, Ammo(g, "pLoaded")[0]);
 			Ammo(g, "pFulls")[0] = 0;
@@ -107,15 +99,11 @@ public class GameTests {
 			Assert.Equal(1, g.pWeapon);
 			p.Click(Host.Drawn.First(d => d.Contains("\"dragunov:")).Split('"')[1]);
 			Assert.Equal(5, g.pWeapon);
-			Host.Keys.Add("left shift");
-			p.Frames(10);
-			Host.Keys.Remove("left shift");
+			p.Press("left shift", 10);
 			Assert.True(p.Shows("Texture \"pSniperTex\""));
 			Assert.True(goodyScript.gCam.GetComponent<Camera>().fieldOfView < 35);
 			Ammo(g, "pFulls")[4] = 0;
-			Host.Keys.Add("5");
-			p.Frames(2);
-			Host.Keys.Remove("5");
+			p.Press("5", 2);
 			Assert.Equal(1, Ammo(g, "pFulls")[4]);
 			Assert.Equal("pRPGSound", Play.All<reloadsoundscript>().Last().GetComponent<AudioSource>().clip.name);
 			Assert.True(gun.transform.Find("muzzle").gameObject.active);
@@ -152,9 +140,7 @@ public class GameTests {
 			Other o = p.Other();
 			goodyScript g = Stand(p, p.Join());
 			p.Baddy(o, Spot + new Vector3(0, 0, 50));
-			Host.Keys.Add("4");
-			p.Frames(1);
-			Host.Keys.Remove("4");
+			p.Press("4", 1);
 			Fire(p, g, () => Play.All<RG6Script>().Length > 0);
 			p.Until(() => o.Got(94) != null, "the grenade's news");
 			o.Send(94, "px", "900", "py", "3", "pz", "1020", "rx", "90", "ry", "0", "rz", "0");
@@ -174,9 +160,7 @@ public class GameTests {
 			p.Until(() => Play.All<projectorScript>().Length == 5 && Play.All<RPGScript>().Length == 0, "six bursts on the wall");
 			Assert.True(Play.All<PuffScript>().Length > 0);
 			Assert.True(Play.All<NewExplosionScript>().All(e => e.transform.position.x > 998 && e.transform.position.x < 1003));
-			Host.Keys.Add("5");
-			p.Frames(1);
-			Host.Keys.Remove("5");
+			p.Press("5", 1);
 			Fire(p, g, () => Play.All<RPGScript>().Any(r => r.pID == g.pID));
 			p.Until(() => o.Got(95) != null, "the rocket's news");
 		}
@@ -208,14 +192,10 @@ public class GameTests {
 			Other o = p.Other();
 			goodyScript g = p.Join();
 			p.Until(() => ProfanityScript.CleanRudeness("damn") == "****", "the word list");
-			Host.Keys.Add("t");
-			p.Frames(1);
-			Host.Keys.Remove("t");
+			p.Press("t", 1);
 			Host.Typed = "you damn fool";
 			p.Frames(1);
-			Host.Keys.Add("return");
-			p.Frames(1);
-			Host.Keys.Remove("return");
+			p.Press("return", 1);
 			Assert.Equal("bob: you damn fool", goodyScript.gFeedback[0]);
 			p.Until(() => o.Got(100) != null, "the talk");
 			Assert.Equal("bob: you **** fool", o.Got(100)["talk"]);
@@ -234,9 +214,7 @@ public class GameTests {
 			Other o = p.Other();
 			goodyScript g = Stand(p, p.Join());
 			p.Baddy(o, Spot + new Vector3(0, 0, 10));
-			Host.Keys.Add("m");
-			p.Frames(2);
-			Host.Keys.Remove("m");
+			p.Press("m", 2);
 			Assert.Equal("ivan, bob", goodyScript.gFeedback[0]);
 			Assert.True(p.Shows("Label \"ivan\""));
 		}
@@ -260,9 +238,7 @@ public class GameTests {
 			Assert.True(goodyScript.gCam.transform.position.y < y);
 			p.Click("Re-Play");
 			Assert.True(p.Shows("HEALTH: 100"));
-			Host.Keys.Add("escape");
-			p.Frames(2);
-			Host.Keys.Remove("escape");
+			p.Press("escape", 2);
 			Assert.True(p.Shows("Button \"Re-Play\""));
 			Play.SetField(g, "pDeathCounter", 0.01f);
 			p.Until(() => p.Shows("Button \"Play\""), "the title after the countdown");
@@ -294,9 +270,7 @@ public class GameTests {
 		using (Play p = new Play()) {
 			goodyScript g = p.Join("hero");
 			goodyScript.UpdateScore(40);
-			Host.Keys.Add("escape");
-			p.Frames(2);
-			Host.Keys.Remove("escape");
+			p.Press("escape", 2);
 			p.Click("Submit");
 			p.Until(() => p.Out.ToString().Contains("OpenURL http://scores.example/gameheroes.php?game=russiasarmynextgen"), "the heroes page");
 			p.Until(() => p.Shows("Button \"Play\""), "the title");
@@ -332,9 +306,7 @@ public class GameTests {
 			baddyScript b = p.Baddy(o, Spot);
 			o.Peer.OpLeave();
 			p.Until(() => b == null, "the other's leaving");
-			Host.Keys.Add("escape");
-			p.Frames(2);
-			Host.Keys.Remove("escape");
+			p.Press("escape", 2);
 			p.Click("Disconnect");
 			p.Until(() => p.Shows("Button \"Play\""), "the title");
 			Assert.True(g == null);

@@ -58,6 +58,13 @@ public class Play : IDisposable {
 		Assert.True(done(), what + "\n" + Out);
 	}
 
+	// Holds a key for some frames, then lets it go.
+	public void Press(string key, int frames) {
+		Host.Keys.Add(key);
+		Frames(frames);
+		Host.Keys.Remove(key);
+	}
+
 	public void Click(string text) {
 		Host.Click = text;
 		Frames(3);
