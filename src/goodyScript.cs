@@ -867,7 +867,7 @@ public class goodyScript : MonoBehaviour
 			Feedback("Lite: Buy full version to unlock all weapons!");
 			nchoice = 2;
 		}
-		if( pLoaded[ nchoice ] > 0 || pFulls[ nchoice ] > 0 )
+		if( pLoaded[ nchoice ] > 0 || pChambers[ nchoice ] > 0 )
 		{
 			pWeapon = nchoice;
 			SortWeapons();
@@ -996,7 +996,7 @@ public class goodyScript : MonoBehaviour
 
 	public void Hurt( int nHurt , int nID )
 	{
-		if( pLives > 0 ) 
+		if( ( pLives - pCheatFlick ) > 0 ) 
 		{
 			if( !pScream.isPlaying ) pScream.Play();
 			baddyScript bsc = baddyScript.FindBaddy( nID );
@@ -1015,7 +1015,7 @@ public class goodyScript : MonoBehaviour
 			pHurtFade = 0.5f;
 			pLives -= nHurt;
 			pOldLives -= nHurt;
-			if( pLives <= 0 || pLives > 100 ) 
+			if( ( pLives - pCheatFlick ) <= 0 || ( pLives - pCheatFlick ) > 100 ) 
 			{
 				if( bsc != null ) Feedback( "You are pieces of Russian history thanks to " + bsc.pName );
 				Swoon();

@@ -114,25 +114,19 @@ public class gunScript : MonoBehaviour {
 				pMuzzle.gameObject.active = false;		
 			}
 		}
-		// While the timer runs, it drops by twice the frame time each frame. The muzzle is put
-		// back into the weapon's resting state.
+		// While the timer runs, it drops by twice the frame time each frame. When it runs out, the
+		// muzzle is put back into the weapon's resting state.
 		if(pTimer > 0){
 			pTimer -= Time.deltaTime;
 			if(pTimer > 0){
 				pTimer -= Time.deltaTime;
-				if(pTimer <= 0){
-					if(pWeapon == 4){
-						pMuzzle.gameObject.active = true;		
-					} else{
-						pMuzzle.gameObject.active = false;	
-					}
-				}
 			}
-
-			if(pWeapon == 4){
-				pMuzzle.gameObject.active = true;		
-			} else{
-				pMuzzle.gameObject.active = false;	
+			if(pTimer <= 0){
+				if(pWeapon == 4){
+					pMuzzle.gameObject.active = true;		
+				} else{
+					pMuzzle.gameObject.active = false;	
+				}
 			}
 		}
 	}

@@ -54,7 +54,6 @@ namespace UnityEngine {
 		public static Quaternion Euler(Vector3 e) {
 			return AngleAxis(e.y, Vector3.up) * AngleAxis(e.x, Vector3.right) * AngleAxis(e.z, Vector3.forward);
 		}
-		public static Quaternion Euler(float x, float y, float z) { return Euler(new Vector3(x, y, z)); }
 
 		public Vector3 eulerAngles {
 			get {

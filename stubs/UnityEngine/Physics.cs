@@ -66,21 +66,24 @@ namespace UnityEngine {
 			return Host.objects.Where(g => g.active).SelectMany(g => g.components).OfType<Collider>().Where(c => c.enabled).ToList();
 		}
 
-		static bool Overlap(Vector3 amin, Vector3 amax, Collider b) {
+		// Boxes that meet within 1e-4 on an axis, other than the one skipped, are apart.
+		static bool Overlap(Vector3 amin, Vector3 amax, Collider b, int skip = -1) {
 			Vector3 bmin = b.Min, bmax = b.Max;
 			for (int a = 0; a < 3; a++)
-				if (Get(amin, a) >= Get(bmax, a) - 1e-4f || Get(amax, a) <= Get(bmin, a) + 1e-4f) return false;
+				if (a != skip && (Get(amin, a) >= Get(bmax, a) - 1e-4f || Get(amax, a) <= Get(bmin, a) + 1e-4f)) return false;
 			return true;
 		}
 
-		// Moves the collider's object by d along one axis, stopping at the first solid collider in the way; returns that collider.
+		// Moves the collider's object by d along one axis, stopping at the face of the first solid collider in the way, even one it
+		// rests on or lies within 1e-4 of; returns that collider. A collider that it overlaps by more is passed through.
 		internal static Collider Slide(Collider me, int a, float d) {
-			Vector3 min = me.Min, max = me.Max, tmin = Set(min, a, Get(min, a) + Math.Min(d, 0)), tmax = Set(max, a, Get(max, a) + Math.Max(d, 0));
+			Vector3 min = me.Min, max = me.Max;
 			Collider hit = null;
+			float reach = Math.Abs(d);
 			foreach (Collider c in Live()) {
-				if (c.isTrigger || c.transform.root == me.transform.root || Overlap(min, max, c) || !Overlap(tmin, tmax, c)) continue;
-				float allowed = d > 0 ? Get(c.Min, a) - Get(max, a) : Get(c.Max, a) - Get(min, a);
-				if (Math.Abs(allowed) < Math.Abs(d) || hit == null) { d = allowed; hit = c; }
+				if (c.isTrigger || c.transform.root == me.transform.root || !Overlap(min, max, c, a)) continue;
+				float allowed = d > 0 ? Get(c.Min, a) - Get(max, a) : Get(c.Max, a) - Get(min, a), ahead = Math.Sign(d) * allowed;
+				if (ahead > -1e-4f && ahead < reach) { d = allowed; hit = c; reach = ahead; }
 			}
 			me.transform.position = Set(me.transform.position, a, Get(me.transform.position, a) + d);
 			return hit;

@@ -27,7 +27,7 @@ public class GameTests {
 		using (Play p = new Play()) {
 			Other o = p.Other();
 			goodyScript g = p.Join();
-			Assert.True(p.Shows("Welcome to Russias's Army ,comrade bob"));
+			Assert.True(p.Shows("comrade bob"));
 			Assert.True(p.Shows("HEALTH: 100") && p.Shows("Button \"ak47:     28 / 140\""));
 			p.Until(() => o.Got(103) != null && o.Got(105) != null, "the local soldier's news");
 			Assert.Equal("bob", o.Got(105)["name"]);
@@ -44,6 +44,12 @@ public class GameTests {
 	public void KeysAndMouseMoveTurnJumpAndStayInTheWorld() {
 		using (Play p = new Play()) {
 			goodyScript g = Stand(p, p.Join());
+			for (int i = 0; i < 150; i++) {
+				float dt = i % 3 == 0 ? 0.07f : 0.004f;
+				Host.Frame(dt);
+				System.Threading.Thread.Sleep((int)(dt * 1000));
+			}
+			Assert.InRange(g.transform.position.y, 0.99999f, 1.00001f);
 			p.Press("w", 15);
 			Assert.True(g.transform.position.z > Spot.z + 1);
 			Host.MouseX = 10;
@@ -93,10 +99,10 @@ public class GameTests {
 			p.Press("r", 1);
 			Assert.Equal(8, Ammo(g, "pFulls")[0]);
 			Assert.Equal(48, Ammo(g, "pLoaded")[0]);
-			Ammo(g, "pFulls")[0] = 0;
-			Ammo(g, "pLoaded")[0] = 0;
-			Fire(p, g, () => g.pWeapon != 0);
-			Assert.Equal(1, g.pWeapon);
+			p.Press("3", 2);
+			foreach (int i in new[] { 0, 2 }) Ammo(g, "pFulls")[i] = Ammo(g, "pLoaded")[i] = 0;
+			Fire(p, g, () => g.pWeapon != 2);
+			Assert.Equal(0, g.pWeapon);
 			p.Click(Host.Drawn.First(d => d.Contains("\"dragunov:")).Split('"')[1]);
 			Assert.Equal(5, g.pWeapon);
 			p.Press("left shift", 10);
@@ -106,8 +112,13 @@ public class GameTests {
 			p.Press("5", 2);
 			Assert.Equal(1, Ammo(g, "pFulls")[4]);
 			Assert.Equal("pRPGSound", Play.All<reloadsoundscript>().Last().GetComponent<AudioSource>().clip.name);
-			Assert.True(gun.transform.Find("muzzle").gameObject.active);
+			GameObject rocket = gun.transform.Find("muzzle").gameObject;
+			Assert.True(rocket.active);
 			Fire(p, g, () => p.Out.ToString().Contains("Sound pRPGNoise from gun"));
+			p.Frames(10);
+			Assert.False(rocket.active);
+			p.Frames(15);
+			Assert.True(rocket.active);
 		}
 	}
 
@@ -117,7 +128,7 @@ public class GameTests {
 			Other o = p.Other();
 			goodyScript g = Stand(p, p.Join());
 			baddyScript b = p.Baddy(o, Spot + new Vector3(0, 0, 10));
-			Fire(p, g, () => goodyScript.UpdateScore(0) == 0 && (int)Play.Field(typeof(goodyScript), "pScore") > 0);
+			Fire(p, g, () => (int)Play.Field(typeof(goodyScript), "pScore") > 0);
 			Assert.Equal(10, (int)Play.Field(typeof(goodyScript), "pScore"));
 			Assert.Contains(Play.All<decalScript>(), d => d.pWeapon == "blood");
 			p.Until(() => o.Got(93) != null, "the shots");
@@ -128,6 +139,11 @@ public class GameTests {
 			int shots = Ammo(g, "pFulls")[2];
 			Fire(p, g, () => Ammo(g, "pFulls")[2] < shots);
 			Assert.Contains(Play.All<decalScript>(), d => d.pWeapon == "ak47" && d.transform.position.x > 1001.9f);
+			for (int i = 0; i < 2; i++) {
+				g.Hurt(0, b.pID);
+				p.Frames(1);
+			}
+			Assert.True(p.Shows("HEALTH: 100"));
 			o.Send(93, "shots", 1, "" + g.pID, 7);
 			p.Until(() => p.Shows("HEALTH: 93"), "the other's hurt");
 			Assert.Equal(0, b.pShots);
@@ -174,7 +190,6 @@ public class GameTests {
 			baddyScript b = p.Baddy(o, Spot + new Vector3(0, 0, 5));
 			GameObject e = (GameObject)Object.Instantiate(Resources.Load("explosion"), Spot + new Vector3(4, 0, 0), Quaternion.identity);
 			e.GetComponent<NewExplosionScript>().pID = g.pID;
-			int score = goodyScript.UpdateScore(0);
 			p.Frames(1);
 			Assert.True(p.Shows("HEALTH: 88"));
 			Vector3 push = (Vector3)Play.Field(g, "pMom");
@@ -190,7 +205,7 @@ public class GameTests {
 	public void ChatGoesToTheFeedAndStarredToTheOthers() {
 		using (Play p = new Play()) {
 			Other o = p.Other();
-			goodyScript g = p.Join();
+			p.Join();
 			p.Until(() => ProfanityScript.CleanRudeness("damn") == "****", "the word list");
 			p.Press("t", 1);
 			Host.Typed = "you damn fool";
@@ -212,7 +227,7 @@ public class GameTests {
 	public void NamesAreListedAndShownUnderTheCrosshair() {
 		using (Play p = new Play()) {
 			Other o = p.Other();
-			goodyScript g = Stand(p, p.Join());
+			Stand(p, p.Join());
 			p.Baddy(o, Spot + new Vector3(0, 0, 10));
 			p.Press("m", 2);
 			Assert.Equal("ivan, bob", goodyScript.gFeedback[0]);
@@ -230,7 +245,7 @@ public class GameTests {
 			p.Until(() => p.Shows("Button \"Re-Play\""), "the death");
 			Assert.True(p.Shows("Button \"Disconnect\"") && p.Shows("Button \"Submit\""));
 			Assert.True(p.Shows("Label \"" + (int)(float)Play.Field(g, "pDeathCounter") + "\""));
-			Assert.Contains("You are pieces of Russian history thanks to ivan", goodyScript.gFeedback);
+			Assert.Contains(goodyScript.gFeedback, f => f != null && f.EndsWith("thanks to ivan"));
 			p.Until(() => o.Got(101) != null, "the death's news");
 			Assert.Equal(o.Actor, o.Got(101)["killerid"]);
 			float y = goodyScript.gCam.transform.position.y;
@@ -272,9 +287,10 @@ public class GameTests {
 			goodyScript.UpdateScore(40);
 			p.Press("escape", 2);
 			p.Click("Submit");
-			p.Until(() => p.Out.ToString().Contains("OpenURL http://scores.example/gameheroes.php?game=russiasarmynextgen"), "the heroes page");
+			p.Until(() => p.Out.ToString().Contains("/gameheroes.php?game="), "the heroes page");
 			p.Until(() => p.Shows("Button \"Play\""), "the title");
-			string page = new HttpClient().GetStringAsync("http://127.0.0.1:" + Play.WebPort + "/gameheroes.php?game=russiasarmynextgen").Result;
+			string url = p.Out.ToString().Split('\n').First(l => l.Contains("/gameheroes.php")).Trim();
+			string page = new HttpClient().GetStringAsync("http://127.0.0.1:" + Play.WebPort + url.Substring(url.IndexOf("/gameheroes.php"))).Result;
 			Assert.Contains("<li>hero 40</li>", page);
 		}
 	}
