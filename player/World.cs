@@ -101,12 +101,13 @@ public static class World {
 	}
 
 	static void Menu() {
-		new GameObject("Main Camera").AddComponent<Camera>();
+		GameObject camera = new GameObject("Main Camera");
+		camera.AddComponent<Camera>();
+		camera.AddComponent<ScreenshotScript>();
 		GameObject menu = new GameObject("Menu");
 		Art(menu.AddComponent<titleMenuScript>());
 		menu.AddComponent<ProfanityScript>();
 		new GameObject("Globe").AddComponent<GlobeScript>();
-		new GameObject("Screenshot").AddComponent<ScreenshotScript>();
 	}
 
 	// A floor under the nine spawn points, two walls and two doors near the first spawn point.

@@ -24,6 +24,7 @@ public class NewExplosionScript : MonoBehaviour {
 	public int pID;
 	
 	private float pLifeTime = 1.0f;
+	private bool pBanged;
 	
 	// Use this for initialization
 	void Start () {
@@ -72,8 +73,8 @@ public class NewExplosionScript : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		// Damage and knockback are applied on every frame the explosion is alive, not once.
-		if (goodyScript.IsCloser( transform.position, pMyProximity )) {
+		// Damage and knockback are applied on the explosion's first frame only.
+		if (!pBanged && goodyScript.IsCloser( transform.position, pMyProximity )) {
 			
 			Vector3 pBoomDir = ( goodyScript.gGoody.pos - transform.position );
 			// Damage falls off linearly with distance: proximity 10 at distance 4 gives (10-4)*2 =
@@ -91,7 +92,10 @@ public class NewExplosionScript : MonoBehaviour {
 			goodyScript.gGoody.BangRecoil(pBoomHeight);
 		}
 		
-		baddyScript.BoomBaddies( transform.position, pMyProximity, pID );
+		if (!pBanged) {
+			baddyScript.BoomBaddies( transform.position, pMyProximity, pID );
+		}
+		pBanged = true;
 		
 		pLifeTime -= Time.deltaTime;
 		if (pLifeTime < 0) {

@@ -62,6 +62,7 @@ public class ParticleScript : MonoBehaviour {
 	}
 	
 	void Die(){
+		Destroy( renderer.material );
 		Destroy( gameObject );
 	}
 }

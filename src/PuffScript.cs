@@ -51,6 +51,7 @@ public class PuffScript : MonoBehaviour {
 	}
 	
 	void Die(){
+		Destroy( renderer.material );
 		Destroy( gameObject );
 	}
 }

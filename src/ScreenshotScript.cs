@@ -7,7 +7,7 @@ public class ScreenshotScript : MonoBehaviour {
 
 	int screenshotCount;
 	
-	void Update () {
+	void OnPostRender () {
 		// Captures on every frame with any touch and overwrites the same file each time.
 		if ( Input.touches.Length > 0 ) {
 				var width = Screen.width;

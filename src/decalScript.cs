@@ -61,6 +61,7 @@ public class decalScript : MonoBehaviour {
 	}
 	
 	void die(){
+		Destroy( renderer.material );
 		Destroy( gameObject );
 	}
 	

@@ -4,6 +4,7 @@ public class explosionScript : MonoBehaviour {
 	public int pID;
 	public Light pLight;
 	private float pTimer = 1;
+	private bool pBanged;
 	
 	// Use this for initialization
 	void Start () {
@@ -12,7 +13,7 @@ public class explosionScript : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		if(goodyScript.IsCloser(transform.position,15)) {
+		if(!pBanged && goodyScript.IsCloser(transform.position,15)) {
 			Vector3 gDir = goodyScript.gGoody.pos - transform.position;
 			float gPower = 15.0f - gDir.magnitude;
 			gDir.Normalize();
@@ -24,8 +25,10 @@ public class explosionScript : MonoBehaviour {
 			goodyScript.gGoody.BangRecoil(gRecoil);
 		}
 		
-		// Runs every frame the explosion lives, so damage repeats until it is destroyed.
-		baddyScript.BoomBaddies(transform.position,15,pID);
+		// Damage and knock-back land on the explosion's first frame only.
+		if(!pBanged)
+			baddyScript.BoomBaddies(transform.position,15,pID);
+		pBanged = true;
 		
 		pTimer -= Time.deltaTime;
 		if(pTimer <= 0)

@@ -288,6 +288,7 @@ public class goodyScript : MonoBehaviour
 			else if(pDownload.isDone)
 			{
 				Application.OpenURL("http://scores.example/gameheroes.php?game=russiasarmynextgen");
+				enabled = false;
 				Die();
 			} 
 			else 

@@ -149,7 +149,7 @@ public class gunScript : MonoBehaviour {
 		pTimeList[0] = 0.1f;
 		pTimeList[1] = 0.1f;
 		pTimeList[2] = 0.1f;
-		pTimeList[3] =0;
+		pTimeList[3] = 0.1f;
 		pTimeList[4] = 1.3f;
 		pTimeList[5] = 0.1f;
 		
@@ -157,11 +157,11 @@ public class gunScript : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Hides the muzzle before showing or hiding the whole weapon, so a shown weapon starts with no
-	/// flash.
+	/// Puts the muzzle at rest before showing or hiding the whole weapon, so a shown weapon starts
+	/// with no flash, and a shown RPG with its loaded rocket.
 	/// </summary>
 	public void SortMods(bool nBool){
-		pMuzzle.gameObject.active = false;
+		pMuzzle.gameObject.active = nBool && pWeapon == 4;
 		gameObject.active = nBool;
 	}
 }

@@ -279,13 +279,13 @@ public class titleMenuScript : MonoBehaviour {
 			pChoiceList[5] = "Back";
 			
 			// Entries are indexes into pChoiceList. Only resolutions both listed here and reported
-			// by Screen.resolutions become buttons.
+			// by Screen.resolutions become buttons, each once.
 			int[] vSupportedResNums = new int[pChoiceList.Length];
 			int vActuals = 0;
           	for (int i = 0; i < pResList.Length; i++){
 				string vRes = string.Empty + pResList[i].width + "x" + pResList[i].height;
 				for (int j = 0; j < pChoiceList.Length; j++){
-					if(vRes == pChoiceList[j]){
+					if(vRes == pChoiceList[j] && System.Array.IndexOf(vSupportedResNums, j, 0, vActuals) < 0){
 						vSupportedResNums[vActuals]= j;
 						vActuals++;
 					}
@@ -501,7 +501,7 @@ public class titleMenuScript : MonoBehaviour {
 		// On Android the back key quits from the title screen and returns to it from anywhere
 		// else.
 		if (gAndroid){
-			if (Input.GetKey (KeyCode.Escape)) {
+			if (Input.GetKeyDown (KeyCode.Escape)) {
 				if(pMenuState == "Splash"){
 					Application.Quit();
 				} else {

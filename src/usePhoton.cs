@@ -55,7 +55,7 @@ public class usePhoton : MonoBehaviour, IPhotonPeerListener
 	private static string[] pRoomIDs;
 	private static int[] pRoomCounts;
 	private static float lastSend;
-	private static bool reliable;
+	private static bool reliable = true;
 	private static bool sendInstantly;
 	
 	private static long pOldServerTime;
@@ -455,7 +455,7 @@ public class usePhoton : MonoBehaviour, IPhotonPeerListener
         if (c != null)
         {
             ArrayList vals = new ArrayList(c);
-            bool isDictionary = c is BitArray || c is System.Collections.Hashtable || c is IDictionary || c is System.Collections.Specialized.NameValueCollection || (vals.Count > 0 && vals[0] is DictionaryEntry);
+            bool isDictionary = c is System.Collections.Hashtable || c is IDictionary || c is System.Collections.Specialized.NameValueCollection || (vals.Count > 0 && vals[0] is DictionaryEntry);
             for (int i = 0; i < vals.Count; i++)
             {
                 if (vals[i] == null)

@@ -20,8 +20,11 @@ namespace UnityEngine {
 			this.height = height;
 			pixels = new byte[width * height * 3];
 		}
-		// The screen draws nothing, so what is read is black.
-		public void ReadPixels(Rect source, int destX, int destY) { Array.Clear(pixels); }
+		// The screen draws nothing, so what is read is black; outside a camera's drawing there is no frame to read.
+		public void ReadPixels(Rect source, int destX, int destY) {
+			if (!Host.rendering) Debug.Log("ReadPixels was called outside the frame's drawing");
+			else Array.Clear(pixels);
+		}
 		public void Apply() { }
 
 		public byte[] EncodeToPNG() {

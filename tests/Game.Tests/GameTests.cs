@@ -158,6 +158,8 @@ public class GameTests {
 			p.Baddy(o, Spot + new Vector3(0, 0, 50));
 			p.Press("4", 1);
 			Fire(p, g, () => Play.All<RG6Script>().Length > 0);
+			p.Frames(3);
+			Assert.False(((gunScript)Play.Field(g, "pGunScript")).transform.Find("muzzle").gameObject.active);
 			p.Until(() => o.Got(94) != null, "the grenade's news");
 			o.Send(94, "px", "900", "py", "3", "pz", "1020", "rx", "90", "ry", "0", "rz", "0");
 			p.Until(() => Play.All<RG6Script>().Any(r => r.pID == o.Actor && r.rigidbody.velocity.y > 0), "the bounce");
@@ -198,6 +200,7 @@ public class GameTests {
 			Assert.Equal(1, (int)Play.Field(typeof(goodyScript), "pScore"));
 			p.Frames(7);
 			Assert.False(e.GetComponent<Light>().enabled);
+			Assert.True(p.Shows("HEALTH: 88"));
 		}
 	}
 
@@ -376,6 +379,8 @@ public class GameTests {
 			Assert.True(x.pLight.enabled);
 			p.Frames(6);
 			Assert.False(x.pLight.enabled);
+			Assert.True(p.Shows("HEALTH: 88"));
+			Assert.Equal(1, (int)Play.Field(typeof(goodyScript), "pScore"));
 		}
 	}
 
@@ -394,9 +399,11 @@ public class GameTests {
 			p.Frames(2);
 			Assert.InRange(bone.velocity.x, 9, 9.99f);
 			Assert.Single(Play.All<TimedDestroyScript>());
-			foreach (Renderer r in Play.All<Renderer>().Where(r => r.GetComponent<pickUpScript>() == null && r.GetComponent<TimedDestroyScript>() == null)) Assert.True(r.sharedMaterial.GetColor("_Color").a < 1, r.name);
+			Material[] faded = Play.All<Renderer>().Where(r => r.GetComponent<pickUpScript>() == null && r.GetComponent<TimedDestroyScript>() == null).Select(r => r.sharedMaterial).ToArray();
+			foreach (Material m in faded) Assert.True(m.GetColor("_Color").a < 1, m.name);
 			for (int i = 0; i < 1800; i++) Host.Frame(1 / 30f);
 			Assert.Empty(Play.All<Renderer>());
+			Assert.All(faded, m => Assert.True(m == null));
 			Assert.Single(Play.All<CorpseScript>());
 		}
 	}

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -33,12 +34,11 @@ public class MenuTests {
 			Assert.False(p.Shows("Options"));
 			Assert.DoesNotContain("games.php", p.Out.ToString());
 			p.Click("Instructions");
-			Host.Keys.Add("escape");
-			p.Frames(1);
+			p.Press("escape", 2);
 			Assert.Equal("Splash", Play.Field(typeof(titleMenuScript), "pMenuState"));
 			Assert.False(Host.Quitting);
 			p.Frames(1);
-			Host.Keys.Remove("escape");
+			p.Press("escape", 1);
 			Assert.True(Host.Quitting);
 		}
 	}
@@ -64,8 +64,10 @@ public class MenuTests {
 	public void ResolutionListsWhatTheScreenOffers() {
 		using (Play p = new Play()) {
 			p.Click("Options");
+			Screen.resolutions = Screen.resolutions.Concat(Enumerable.Repeat(new Resolution { width = 640, height = 480 }, 6)).ToArray();
 			p.Click("Resolution");
-			Assert.True(p.Shows("Button \"640x480\"") && p.Shows("Button \"1024x768\""));
+			Assert.Single(Host.Drawn, d => d.Contains("Button \"640x480\""));
+			Assert.True(p.Shows("Button \"1024x768\""));
 			Assert.False(p.Shows("1200x720"));
 			p.Click("1024x768");
 			Assert.Equal(1024, Screen.width);
@@ -150,6 +152,7 @@ public class MenuTests {
 			byte[] png = File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "russiasarmy.png"));
 			Assert.Equal(new byte[] { 137, 80, 78, 71, 0, 0, 3, 32, 0, 0, 2, 88 }, new byte[] { png[0], png[1], png[2], png[3], png[16], png[17], png[18], png[19], png[20], png[21], png[22], png[23] });
 			Assert.Equal("Click " + Application.persistentDataPath, goodyScript.gFeedback[0]);
+			Assert.DoesNotContain("ReadPixels", p.Out.ToString());
 		}
 	}
 
