@@ -202,13 +202,13 @@ public class goodyScript : MonoBehaviour
 		pCheatTime = 0; pOldKey = string.Empty; pDead = false;
 		pGunMod.gameObject.active = true;
 		
-		Vector3[] loooooks = new Vector3[] 
+		Vector3[] spawns = new Vector3[] 
 		{
 			new Vector3( 1021.5f , 9 , 1072.5f ) ,
 			new Vector3( 1110.5f , 28.1f , 1195 ) ,
 			new Vector3( 1344.4f , 1.8f , 1385.4f ),
 			new Vector3( 630.1f , 3.3f , 1384.2f ),
-			new Vector3( 812.2f , 17.0f + 0 , 1140.1f ),
+			new Vector3( 812.2f , 17.0f , 1140.1f ),
 			new Vector3( 1016.3f , 24.1f , 1193.0f ),
 			new Vector3( 1266.3f , 0.8f , 867.9f),
 			new Vector3( 798.5f , 20.9f , 930.1f ),
@@ -228,7 +228,7 @@ public class goodyScript : MonoBehaviour
 			new Vector3( 6.1f , 1149.0f , 0f)
 		};
 		int rnd = Random.Range( 0 , turns.Length );
-		transform.position = loooooks[ rnd ] + new Vector3( 0 , 2 , 0 );
+		transform.position = spawns[ rnd ] + new Vector3( 0 , 2 , 0 );
 		pos = transform.position;
 		rot = turns[ rnd ];
 
@@ -397,7 +397,7 @@ public class goodyScript : MonoBehaviour
 		gRight = false;
 		gJumping = false;
 		
-		Vector2 centered;
+		Vector2 point;
 		bool walk = false , look = false;
 		
 		if(Input.touches.Length > 0)
@@ -405,31 +405,31 @@ public class goodyScript : MonoBehaviour
 			for(int i = 0 ; i < Input.touches.Length ; ++i)
 			{
 				Touch a = Input.GetTouch(i);
-				centered = new Vector2(a.position.x,Screen.height-a.position.y);
-				walk = pWalkRect.Contains(centered);
-				look = pLookRect.Contains(centered);
+				point = new Vector2(a.position.x,Screen.height-a.position.y);
+				walk = pWalkRect.Contains(point);
+				look = pLookRect.Contains(point);
 				
-				Vector3 fud = a.deltaPosition;
+				Vector3 delta = a.deltaPosition;
 
 				if(walk)
 				{
-					gFwds = centered.y < pWalkRect.center.y - pWalkRect.height/6;
-					gBwds = centered.y > pWalkRect.center.y + pWalkRect.height/6;
-					gLeft = centered.x < pWalkRect.center.x - pWalkRect.width/6;
-					gRight = centered.x > pWalkRect.center.x + pWalkRect.width/6;
+					gFwds = point.y < pWalkRect.center.y - pWalkRect.height/6;
+					gBwds = point.y > pWalkRect.center.y + pWalkRect.height/6;
+					gLeft = point.x < pWalkRect.center.x - pWalkRect.width/6;
+					gRight = point.x > pWalkRect.center.x + pWalkRect.width/6;
 				} 
 				else if(look)
 				{
-					float haha = 1;
-					if(pAimTog) haha = 0.4f;
-					rot.y += fud.x*haha*pSensitivity;
-					rot.x += -fud.y*haha*pSensitivity;
+					float mulie = 1;
+					if(pAimTog) mulie = 0.4f;
+					rot.y += delta.x*mulie*pSensitivity;
+					rot.x += -delta.y*mulie*pSensitivity;
 					if(rot.x > 90) rot.x = 90; else if(rot.x < -90) rot.x = -90;
 				}
 
-				if(pShootRect.Contains(centered) || pShootLeftRect.Contains(centered)) gFiring = true;
-				else if(pJumpRect.Contains(centered)) gJumping = true;
-				if(pZoomRect.Contains(centered))
+				if(pShootRect.Contains(point) || pShootLeftRect.Contains(point)) gFiring = true;
+				else if(pJumpRect.Contains(point)) gJumping = true;
+				if(pZoomRect.Contains(point))
 				{
 					if(pOldControllerRect != pZoomRect)
 					{
@@ -696,17 +696,17 @@ public class goodyScript : MonoBehaviour
 	{
 		WiggleGuns( nFrame ); //make em wiggle!!
 
-		float asin = pWaitGun - pOldWaitGun;
-		if( asin > pWaits[ pWeapon ]*4 )
+		float sinceShot = pWaitGun - pOldWaitGun;
+		if( sinceShot > pWaits[ pWeapon ]*4 )
 		{
 			pOldWaitGun = pWaitGun;
-			asin = 0;
+			sinceShot = 0;
 		}
-		else if( asin <= pWaits[ pWeapon ] ) //estimating as it's got to be fast
+		else if( sinceShot <= pWaits[ pWeapon ] ) //estimating as it's got to be fast
 		{
 			pWaitGun += nFrame;
 		}
-		if( asin >= pWaits[ pWeapon ] ) //delaaaay
+		if( sinceShot >= pWaits[ pWeapon ] ) //delaaaay
 		{
 			if(pGuns[ pWeapon ] == "rpg" && pFulls[ pWeapon ] == 0)
 			{
@@ -719,7 +719,7 @@ public class goodyScript : MonoBehaviour
 				{
 					pGunPos.z = pGunBacks[ pWeapon ];
 
-					Vector3 fixedShootCam_areYouHappy = gCam.transform.position + gCam.transform.forward * 3;
+					Vector3 shootPos = gCam.transform.position + gCam.transform.forward * 3;
 					
 					
 					//PEW PEW!
@@ -742,14 +742,14 @@ public class goodyScript : MonoBehaviour
 							break;
 						case "rg6":
 							pgmustime = 1;
-							usePhoton.SubmitRG6( fixedShootCam_areYouHappy , gCam.transform.eulerAngles );
-							RG6Script.newRG6( fixedShootCam_areYouHappy , gCam.transform.eulerAngles , pID );
+							usePhoton.SubmitRG6( shootPos , gCam.transform.eulerAngles );
+							RG6Script.newRG6( shootPos , gCam.transform.eulerAngles , pID );
 							break;
 						case "rpg":
 							pgmustime = 1;
 							pGunPos = pgunrelposes[ pWeapon ] ;
-							usePhoton.SubmitRPG( fixedShootCam_areYouHappy , gCam.transform.eulerAngles );
-							RPGScript.newRPG( fixedShootCam_areYouHappy , gCam.transform.eulerAngles , pID );
+							usePhoton.SubmitRPG( shootPos , gCam.transform.eulerAngles );
+							RPGScript.newRPG( shootPos , gCam.transform.eulerAngles , pID );
 							break;
 						case "dragunov":
 							pgmustime = 1;
@@ -760,10 +760,10 @@ public class goodyScript : MonoBehaviour
 					}
 					pGunScript.Fire();
 					pOldWaitGun = pWaitGun;
-					float wigle = Random.Range( -6 , 6 );
-					float wigee = Random.Range( -6 , 6 );
-					if(pAimTog) {wigle *= 0.3f; wigee *= 0.3f;}
-					rot += new Vector3( wigle * pAccuracies[ pWeapon ] , wigee * pAccuracies[ pWeapon ] , 0 );
+					float kickX = Random.Range( -6 , 6 );
+					float kickY = Random.Range( -6 , 6 );
+					if(pAimTog) {kickX *= 0.3f; kickY *= 0.3f;}
+					rot += new Vector3( kickX * pAccuracies[ pWeapon ] , kickY * pAccuracies[ pWeapon ] , 0 );
 					pFulls[ pWeapon ] -= 1; SortWeapons();
 				} else
 				{//Gotta reload
@@ -836,8 +836,8 @@ public class goodyScript : MonoBehaviour
 	{
 		if( pGotchas[ nstringid ] != null )
 		{
-			int gg = (int)pGotchas[ nstringid ]; gg += namount;
-			pGotchas[ nstringid ] = gg;
+			int total = (int)pGotchas[ nstringid ]; total += namount;
+			pGotchas[ nstringid ] = total;
 		} 
 		else 
 		{
@@ -946,15 +946,15 @@ public class goodyScript : MonoBehaviour
 	{
 		float away = Vector3.Dot( pMom , transform.forward );
 		pticker += away * nFrame * 15;
-		float lcos = -Mathf.Sin( pticker * Mathf.PI / 180 ) * 0.1f;
-		float lsin = -Mathf.Cos( pticker * Mathf.PI / 180 ) * 0.1f;
-		if ( lsin < 0 ) lsin = -lsin;
+		float lsin = -Mathf.Sin( pticker * Mathf.PI / 180 ) * 0.1f;
+		float lcos = -Mathf.Cos( pticker * Mathf.PI / 180 ) * 0.1f;
+		if ( lcos < 0 ) lcos = -lcos;
 		
 		Vector3 adjie = new Vector3( 0 , 0 , 0 );
 		if( pAimTog ) adjie = new Vector3( -0.1f , 0.07f , -0.07f );
 		
 		pGunPos += ( pguntarpos + adjie - pGunPos) * nFrame * 4; // wiggle! wiggle! Wiggle That Thing!
-		pGunMod.localPosition = pGunPos + new Vector3( lcos , lsin , 0 ) ;
+		pGunMod.localPosition = pGunPos + new Vector3( lsin , lcos , 0 ) ;
 	}
 	
 	public void GunMus( float nFrame )
@@ -962,14 +962,14 @@ public class goodyScript : MonoBehaviour
 		pgmustime += nFrame * pgmusrate;
 		if( pgmustime >= 1 )
 		{
-			Hashtable homies = new Hashtable();
-			homies.Add("shots",0);
+			Hashtable fresh = new Hashtable();
+			fresh.Add("shots",0);
 			if( (int)pGotchas[ "shots" ] > 0 )
 			{
 				usePhoton.SubmitShots( pGotchas );
 				pgmustime = 0;
 			}
-			pGotchas = homies;
+			pGotchas = fresh;
 		}
 	}
 
@@ -987,11 +987,11 @@ public class goodyScript : MonoBehaviour
 		if( pMUSSteps >= 1 )
 		{
 			pMUSSteps = 0;
-			Hashtable talks = new Hashtable();
-			talks = usePhoton.VecToHash( talks , pos , "p" );
-			talks = usePhoton.VecToHash( talks , rot , "r" );
-			talks.Add( "name" , pName );
-			usePhoton.SubmitWhere( talks );
+			Hashtable place = new Hashtable();
+			place = usePhoton.VecToHash( place , pos , "p" );
+			place = usePhoton.VecToHash( place , rot , "r" );
+			place.Add( "name" , pName );
+			usePhoton.SubmitWhere( place );
 		}
 	}
 
@@ -1005,7 +1005,7 @@ public class goodyScript : MonoBehaviour
 			{
 				pGrudge = bsc.gameObject;
 				Vector3 castie = transform.position - bsc.transform.position;
-				pHurtAng = Mathf.Atan2( castie.x , castie.z ) * 57.2957795f - rot.y;
+				pHurtAng = Mathf.Atan2( castie.x , castie.z ) * Mathf.Rad2Deg - rot.y;
 				pKillerID = nID;
 			} 
 			else 
@@ -1084,10 +1084,10 @@ public class goodyScript : MonoBehaviour
 
 	public static void SendAboutMe()
 	{
-		Hashtable ohyeah = new Hashtable();
-		ohyeah.Add( "name" , gGoody.pName );
-		ohyeah.Add( "gun" , gGoody.pWeapon );
-		usePhoton.SendPlayerInfo( ohyeah );
+		Hashtable about = new Hashtable();
+		about.Add( "name" , gGoody.pName );
+		about.Add( "gun" , gGoody.pWeapon );
+		usePhoton.SendPlayerInfo( about );
 	}
 
 	public static void Feedback( string nWri )
