@@ -191,7 +191,7 @@ public class titleMenuScript : MonoBehaviour {
 			GUI.backgroundColor = new Color(1, 1, 1, 1);
 			
 			// Shows the 0 to 1 slider value as 0.0 to 10.0.
-			GUI.Label(new Rect(vLeft - 40, 10, 60, 30), string.Empty + ((gMouseSensitivity) * 10).ToString("f1"));
+			GUI.Label(new Rect(vLeft - 40, 10, 60, 30), (gMouseSensitivity * 10).ToString("f1"));
 			GUI.EndGroup();
 			
 			if (vButChosen == "Back"){
@@ -519,7 +519,7 @@ public class titleMenuScript : MonoBehaviour {
 	public static string LimitTheString(string nString, int nNum){
 		string vString = string.Empty;
 		for(int i = 0; i < nNum; i++){
-			if(nString.Length > i && (string.Empty + nString[i]) != "\n"){
+			if(nString.Length > i && nString[i] != '\n'){
 				if ((nString[i] >= 'a' && nString[i] <= 'z') || 
 					(nString[i] >= 'A' && nString[i] <= 'Z') ||
 					(nString[i] >= '0' && nString[i] <= '9')){
@@ -536,7 +536,7 @@ public class titleMenuScript : MonoBehaviour {
 	public static bool LongEnough(string nString){
 		int vInt = 0;
 		for(int i = 0; i < nString.Length; i++){
-			if((string.Empty + nString[i]) != " "){
+			if(nString[i] != ' '){
 				vInt++;
 			}
 		}
@@ -552,7 +552,6 @@ public class titleMenuScript : MonoBehaviour {
 	/// For example, "xmelvatro" contains "melvatro". nKey must not be empty.
 	/// </summary>
 	public static bool ContainsString(string nString, string nKey){
-		bool vBool = false;
 		int vInt = 0;
 		for(int i = 0; i < nString.Length; i++){
 			if(nKey[vInt] == nString[i]){
@@ -566,7 +565,7 @@ public class titleMenuScript : MonoBehaviour {
 				vInt = 0;
 			}
 		}
-		return vBool;
+		return false;
 	}
 	
 	
