@@ -253,10 +253,10 @@ public class usePhoton : MonoBehaviour, IPhotonPeerListener
 				for(int j = 0 ; j < baddyScript.gBaddies.Length ; j ++)
 				{	
 					baddyScript tBaddy = baddyScript.gBaddies[j];
-					string thids = "" + tBaddy.pID;
-					if(content[thids] != null)
+					string tID = "" + tBaddy.pID;
+					if(content[tID] != null)
 					{
-						tBaddy.Hurt((int) content[thids], id);
+						tBaddy.Hurt((int) content[tID], id);
 					}
 				}
 			}
@@ -413,7 +413,7 @@ public class usePhoton : MonoBehaviour, IPhotonPeerListener
 			int ct = System.Convert.ToInt32(neutronEvent[thekey]);
 			for(int i = 0 ; i < pRoomIDs.Length ; i ++)
 			{
-				if(pRoomIDs[i] == string.Empty + s)
+				if(pRoomIDs[i] == s)
 				{
 					pRoomCounts[i] = ct;
 				}
@@ -577,8 +577,7 @@ public class usePhoton : MonoBehaviour, IPhotonPeerListener
 	{
 		CultureInfo ci = new CultureInfo("en-US");
 		
-		float r = float.Parse(nNum, ci);
-		return r;
+		return float.Parse(nNum, ci);
 	}
 	
 	public static Hashtable VecToHash(Hashtable nData, Vector3 nVec, string nString)
