@@ -86,10 +86,10 @@ public class NewExplosionScript : MonoBehaviour {
 				
 			// The push is 2 units away from the blast, plus sideways jitter and an upward lift of
 			// 0 to 2.
-			Vector3 pBoomHeight = pBoomDir + new Vector3(Random.Range(-2.0f,2.0f),Random.Range(0,2.0f),Random.Range(-2.0f,2.0f));
+			Vector3 pBoomPush = pBoomDir + new Vector3(Random.Range(-2.0f,2.0f),Random.Range(0,2.0f),Random.Range(-2.0f,2.0f));
 			
 			goodyScript.gGoody.Hurt((int)pHurt,pID);
-			goodyScript.gGoody.BangRecoil(pBoomHeight);
+			goodyScript.gGoody.BangRecoil(pBoomPush);
 		}
 		
 		if (!pBanged) {

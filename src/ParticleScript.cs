@@ -36,9 +36,9 @@ public class ParticleScript : MonoBehaviour {
 		} else {
 			
 			if (!titleMenuScript.gAndroid) {
-				Color pCurof = renderer.material.GetColor("_Color");
+				Color pCurCol = renderer.material.GetColor("_Color");
 				// Alpha fades linearly from 1 to 0 over the lifetime.
-				Color pNewCol = new Color(pCurof.r,pCurof.g,pCurof.b,( pTimer / pMaxTime ));
+				Color pNewCol = new Color(pCurCol.r,pCurCol.g,pCurCol.b,( pTimer / pMaxTime ));
 				renderer.material.SetColor("_Color",pNewCol);
 			}
 			

@@ -19,10 +19,10 @@ public class ProfanityScript : MonoBehaviour {
 	
 	private void GetWords() {
 		
-		WWWForm pWWW = new WWWForm();
-		pWWW.AddField( "action","profanity" );
+		WWWForm pForm = new WWWForm();
+		pForm.AddField( "action","profanity" );
 		
-		StartCoroutine( Handle( new WWW("http://www.wordlist-host.example/includes/profanity.php" , pWWW) ) );
+		StartCoroutine( Handle( new WWW("http://www.wordlist-host.example/includes/profanity.php" , pForm) ) );
 		
 		
 		

@@ -19,8 +19,8 @@ public class RPGScript : MonoBehaviour {
 	public static void newRPG( Vector3 nPos, Vector3 nRot, int nID ) {
 		GameObject pBomby = Resources.Load("prefabs/RPGPrefab") as GameObject;
 		GameObject pPlayBall = Instantiate( pBomby, nPos, Quaternion.Euler( nRot ) ) as GameObject;
-		RPGScript pRGS = pPlayBall.GetComponent( "RPGScript" ) as RPGScript;
-			pRGS.pID = nID;
+		RPGScript pRPGS = pPlayBall.GetComponent( "RPGScript" ) as RPGScript;
+			pRPGS.pID = nID;
 	}
 	
 	

@@ -60,8 +60,8 @@ public class baddyScript : MonoBehaviour {
 		
 		Vector3 nPos = usePhoton.StringToVector3(""+nData["px"],""+nData["py"],""+nData["pz"] );
 		Vector3 nRot = usePhoton.StringToVector3(""+nData["rx"],""+nData["ry"],""+nData["rz"] );
-		GameObject pONC = GameObject.Find( "Main Camera" );
-		pCam = pONC.GetComponent( "Camera" ) as Camera;
+		GameObject pCamObj = GameObject.Find( "Main Camera" );
+		pCam = pCamObj.GetComponent( "Camera" ) as Camera;
 		
 		GameObject pBaddy = Resources.Load("Prefabs/Baddyprefab") as GameObject;
 		GameObject pClone = Instantiate( pBaddy, new Vector3( 0,0,0) , Quaternion.identity ) as GameObject;
@@ -182,7 +182,7 @@ public class baddyScript : MonoBehaviour {
 			pSeeMe -= pDelt;
 			Vector3 pHead = transform.position + new Vector3(0,1.5f,0);
 			// Screen y grows upward and GUI y downward, hence the flip.
-			Vector2 pLoc = (Vector2)pCam.WorldToScreenPoint(pHead);
+			Vector2 pLoc = pCam.WorldToScreenPoint(pHead);
 			GUI.Label( new Rect(pLoc.x,Screen.height - pLoc.y,100,20), pName );
 		}
 	}
@@ -220,9 +220,9 @@ public class baddyScript : MonoBehaviour {
 		
 		// Squared distance still to go. Above 0.1 the baddy runs, with playback at one fifth of
 		// that value.
-		float pVel = ( tarPos - pos ).sqrMagnitude;
-		if ( pVel > 0.1f ) {
-			pAnim["running"].speed = pVel*0.2f;
+		float pGap = ( tarPos - pos ).sqrMagnitude;
+		if ( pGap > 0.1f ) {
+			pAnim["running"].speed = pGap*0.2f;
 			pAnim.CrossFade("running");
 		} else {
 			pAnim.CrossFade("idle");

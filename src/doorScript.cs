@@ -34,21 +34,21 @@ public class doorScript : MonoBehaviour {
 		
 		// Grows the shared registry by one, so gDoors must already be non-null; ResetDoors must
 		// run before any door starts.
-		doorScript[] m_doors = new doorScript[gDoors.Length+1];
-		gDoors.CopyTo(m_doors,0);
-		m_doors[m_doors.Length-1] = this;
-		gDoors = m_doors;
+		doorScript[] vDoors = new doorScript[gDoors.Length+1];
+		gDoors.CopyTo(vDoors,0);
+		vDoors[vDoors.Length-1] = this;
+		gDoors = vDoors;
 		
 		pName = gameObject.name;
 	}
 	
 	// Update is called once per frame
 	void Update () {
-		float gT = Time.deltaTime;
+		float vFrame = Time.deltaTime;
 		
 		// State is one of "opening", "closing" or "closed"; any other value acts as closed.
 		if(pDoorState == "opening") {
-			pDoorTimer += gT;
+			pDoorTimer += vFrame;
 			if(pDoorTimer > 3)
 				pDoorState = "closing";
 				
@@ -58,7 +58,7 @@ public class doorScript : MonoBehaviour {
 			pRot += (pFinRot - pRot) * 0.2f;
 		}
 		else if(pDoorState == "closing") {
-			pDoorTimer += gT;	
+			pDoorTimer += vFrame;	
 			
 			transform.position += (pStartPos - transform.position) * 0.2f;
 			pRot += (pStartRot - pRot) * 0.2f;
@@ -94,13 +94,13 @@ public class doorScript : MonoBehaviour {
 	
 	public static void OpenDoor(string vName) {
 		for(int i = 0;i<gDoors.Length;i++) {
-			doorScript m_door = gDoors[i];
+			doorScript vDoor = gDoors[i];
 			// Matches by game object name, so every door sharing a name opens together.
-			if(m_door.pName == vName) {
-				m_door.pDoorState = "opening";
-				m_door.gMyCollider.isTrigger = true;
-				m_door.gDoorNoise.Play();
-				m_door.pDoorTimer = 0;
+			if(vDoor.pName == vName) {
+				vDoor.pDoorState = "opening";
+				vDoor.gMyCollider.isTrigger = true;
+				vDoor.gDoorNoise.Play();
+				vDoor.pDoorTimer = 0;
 			}
 		}
 	}

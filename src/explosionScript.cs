@@ -14,15 +14,15 @@ public class explosionScript : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		if(!pBanged && goodyScript.IsCloser(transform.position,15)) {
-			Vector3 gDir = goodyScript.gGoody.pos - transform.position;
-			float gPower = 15.0f - gDir.magnitude;
-			gDir.Normalize();
-			gDir *= 2;
-			Vector3 gRecoil = gDir + new Vector3(Random.Range(-2.0f,2.0f),Random.Range(-0.0f,2.0f),Random.Range(-2.0f,2.0f));
+			Vector3 vDir = goodyScript.gGoody.pos - transform.position;
+			float vPower = 15.0f - vDir.magnitude;
+			vDir.Normalize();
+			vDir *= 2;
+			Vector3 vRecoil = vDir + new Vector3(Random.Range(-2.0f,2.0f),Random.Range(0.0f,2.0f),Random.Range(-2.0f,2.0f));
 
 			// The cast binds before the multiply: at 9 units away power is 6, giving 12 damage.
-			goodyScript.gGoody.Hurt((int)gPower * 2,pID);
-			goodyScript.gGoody.BangRecoil(gRecoil);
+			goodyScript.gGoody.Hurt((int)vPower * 2,pID);
+			goodyScript.gGoody.BangRecoil(vRecoil);
 		}
 		
 		// Damage and knock-back land on the explosion's first frame only.

@@ -160,8 +160,8 @@ public class gunScript : MonoBehaviour {
 	/// Puts the muzzle at rest before showing or hiding the whole weapon, so a shown weapon starts
 	/// with no flash, and a shown RPG with its loaded rocket.
 	/// </summary>
-	public void SortMods(bool nBool){
-		pMuzzle.gameObject.active = nBool && pWeapon == 4;
-		gameObject.active = nBool;
+	public void SortMods(bool nShow){
+		pMuzzle.gameObject.active = nShow && pWeapon == 4;
+		gameObject.active = nShow;
 	}
 }

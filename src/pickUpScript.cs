@@ -26,11 +26,11 @@ public class pickUpScript : MonoBehaviour {
 
 	public static pickUpScript NewPickUp(Vector3 nPos, int nGun){
 		// Tilted -90 on X so the model's Z axis points up; Update spins it about that axis.
-		GameObject gPickUpClone = Instantiate(gPickUpResource, nPos, Quaternion.Euler(new Vector3(-90,0,0))) as GameObject;
-		pickUpScript PickUpScript = gPickUpClone.GetComponent("pickUpScript") as pickUpScript;
-		PickUpScript.pWeapon = nGun;
-		PickUpScript.HeaveHo();
-		return PickUpScript;
+		GameObject vClone = Instantiate(gPickUpResource, nPos, Quaternion.Euler(new Vector3(-90,0,0))) as GameObject;
+		pickUpScript vScript = vClone.GetComponent("pickUpScript") as pickUpScript;
+		vScript.pWeapon = nGun;
+		vScript.HeaveHo();
+		return vScript;
 	}
 
 	
@@ -47,12 +47,12 @@ public class pickUpScript : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		
-		float vTimer = Time.deltaTime;
+		float vFrame = Time.deltaTime;
 		
 		// 90 degrees per second, independent of frame rate.
-		transform.Rotate(new Vector3(0,0,90 * vTimer), Space.Self);
+		transform.Rotate(new Vector3(0,0,90 * vFrame), Space.Self);
 		
-		pTimer -= vTimer;
+		pTimer -= vFrame;
 		if(pTimer <= 0){
 			Die ();
 		}
